@@ -53,7 +53,7 @@ namespace Ivrresponder
                                 // In the derivatives query, Scripcode is the ISIN with " 17 " and
                                 // the birthdate added when the birthdate is not a single space, so
                                 // one ISIN can yield several rows, one for each birthdate.
-                                lcSql = "select Closingrate+netcashamountpu as rate, dp_transactionType, isin+(case when birthdate!=' ' then ' 17 '+birthdate else ' ' end) as ";
+                                lcSql = "select Closingrate+netcashamountpu as rate, dp_transactionType, isin||(case when birthdate!=' ' then ' 17 '||birthdate else ' ' end) as ";
                                 lcSql = lcSql + "Scripcode,birthdate,decode(companyname,'CALTEX INDIA LTD','CHEVRON GLOBAL ENERGY INC. C/O CALTEX INDIA LTD',";
                                 lcSql = lcSql + "'TRUCOLOR LTD','TRUCOLORS LTD',";
                                 lcSql = lcSql + "'BOC INDIA LTD.','BRIDGESTONE INDIA PRIVATE LTD',";
@@ -78,6 +78,7 @@ namespace Ivrresponder
                     if (tlDerivatives == false)
                     {
                                 lcSql = "select (Closingrate+netcashamountpu) as rate, ";
+                                lcSql = lcSql + "isin, ";
                                 lcSql = lcSql + "dp_transactionType, isin as Scripcode,birthdate,decode(companyname,'CALTEX INDIA LTD','CHEVRON GLOBAL ENERGY INC. C/O CALTEX INDIA LTD',";
                                 lcSql = lcSql + "'TRUCOLOR LTD','TRUCOLORS LTD',";
                                 lcSql = lcSql + "'BOC INDIA LTD.','BRIDGESTONE INDIA PRIVATE LTD',";
@@ -97,7 +98,7 @@ namespace Ivrresponder
                     else
                     {
                                 lcSql = "select (Closingrate+netcashamountpu) as rate, ";
-                                lcSql=lcSql + "dp_transactionType, isin+(case when birthdate!=' ' then ' 17 '+birthdate else ' ' end) as ";
+                                lcSql=lcSql + "dp_transactionType, isin||(case when birthdate!=' ' then ' 17 '||birthdate else ' ' end) as ";
                                 lcSql=lcSql + "Scripcode,birthdate,decode(companyname,'CALTEX INDIA LTD','CHEVRON GLOBAL ENERGY INC. C/O CALTEX INDIA LTD',";
                                 lcSql = lcSql + "'TRUCOLOR LTD','TRUCOLORS LTD',";
                                 lcSql = lcSql + "'BOC INDIA LTD.','BRIDGESTONE INDIA PRIVATE LTD',";
@@ -140,7 +141,7 @@ namespace Ivrresponder
                     moDataadapter.SelectCommand.Parameters.Add("firmnumber", (object)gcFirmnumber ?? DBNull.Value);
                 }
                 Int32 lnDataTableFillResult = moDataadapter.Fill(mDataTable);
-                gcErrormessage = "Closing Market Rate ,Total Records :" + mDataTable.Rows.Count.ToString();
+                gcErrormessage = "OK Closing Market Rate ,Total Records :" + mDataTable.Rows.Count.ToString();
                 return mDataTable;
             }
             catch (Exception err)
@@ -153,10 +154,10 @@ namespace Ivrresponder
                 {
                     if (Regex.Match(err.StackTrace, @"line (\d+)").Index > 0)
                     {
-                        // The substring starts 6 characters past "line", so the text parsed begins
-                        // inside the number ("line 42" gives "2"), and it runs to the end of the
-                        // trace, so any text after the digits throws again inside this handler.
-                        lnStarthere = Convert.ToInt32(err.StackTrace.Substring(err.StackTrace.IndexOf("line") + 6));
+                        // The substring starts 5 characters past "line", at the number, and it runs
+                        // to the end of the trace, so any text after the digits throws again inside
+                        // this handler.
+                        lnStarthere = Convert.ToInt32(err.StackTrace.Substring(err.StackTrace.IndexOf("line") + 5));
                     }
                 }
                 gcErrormessage = "Error Number :" + err.Message + Environment.NewLine + "Method name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Line :" + lnStarthere;
@@ -216,7 +217,7 @@ namespace Ivrresponder
             // Rows.Find. If the query returns duplicate pairs, or a column with a different name,
             // this line throws and the method returns null.
             mDataTable.PrimaryKey = new DataColumn[] { mDataTable.Columns["DPID"], mDataTable.Columns["DPClientId"] };
-            gcErrormessage = "Beneficiarymaster , Total Records :" + mDataTable.Rows.Count.ToString();
+            gcErrormessage = "OK Beneficiarymaster , Total Records :" + mDataTable.Rows.Count.ToString();
             return mDataTable;
             }
     
@@ -227,7 +228,7 @@ namespace Ivrresponder
         {
             if (Regex.Match(err.StackTrace, @"line (\d+)").Index > 0)
             {
-                lnStarthere = Convert.ToInt32(err.StackTrace.Substring(err.StackTrace.IndexOf("line") + 6));
+                lnStarthere = Convert.ToInt32(err.StackTrace.Substring(err.StackTrace.IndexOf("line") + 5));
             }
         }
         gcErrormessage = "Error Number :" + err.Message + Environment.NewLine + "Method name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Line :" + lnStarthere;
@@ -260,27 +261,25 @@ namespace Ivrresponder
                 mDataTable = new DataTable();
                 mDataTable.TableName = "nodeliveryinformation";
                 lcSql = "";
-                // " la" is added at the end of each query after the last condition.
+                // " la" is the table's alias, added after the table name in each query.
                 Dbfalias = " la";
                 if (string.IsNullOrEmpty(tcExchangecode) && string.IsNullOrEmpty(tcBooktypecode))
                 {
-                    lcSql = "select * from mark.nodeliveryinformation where firmnumber=:firmnumber ";
+                    lcSql = "select * from mark.nodeliveryinformation" + Dbfalias + " where firmnumber=:firmnumber ";
                     lcSql = lcSql + ' ' + " and updatedby not in ('dematupload')" + ' ';
-                    // The dates are compared as mm/dd/yyyy text, so the order follows month then
-                    // day, not the calendar. For example, 12/01/2023 counts as greater than
-                    // 01/15/2024.
-                    lcSql = lcSql + "and to_char(upddate,'mm/dd/yyyy')>=to_char(sysdate-180,'mm/dd/yyyy') ";
-                    lcSql=lcSql + "and to_char(upddate,'mm/dd/yyyy')<=to_char(sysdate,'mm/dd/yyyy') " + Dbfalias + " ";
+                    // The dates are compared as yyyymmdd text, which sorts the same as the dates.
+                    lcSql = lcSql + "and to_char(upddate,'yyyymmdd')>=to_char(sysdate-180,'yyyymmdd') ";
+                    lcSql=lcSql + "and to_char(upddate,'yyyymmdd')<=to_char(sysdate,'yyyymmdd') ";
                }
                else
                {
-                    lcSql = "select * from mark.nodeliveryinformation where firmnumber=:firmnumber ";
+                    lcSql = "select * from mark.nodeliveryinformation" + Dbfalias + " where firmnumber=:firmnumber ";
                     lcSql = lcSql + "and exchangecode=:exchangecode ";
                     lcSql = lcSql + "and booktypecode=:booktypecode ";
                     // tnVallan is an int placed into the SQL as a quoted string, for example 5
                     // gives vallan='5'. Oracle then converts it to match the column type.
                     lcSql = lcSql + "and vallan='" + tnVallan.ToString() + "' ";
-                    lcSql = lcSql + "and updatedby not in ('dematupload') " + Dbfalias + " ";
+                    lcSql = lcSql + "and updatedby not in ('dematupload') ";
                }
                 moDataadapter = new OracleDataAdapter(lcSql, gcConn);
                 moDataadapter.SelectCommand.BindByName = true;
@@ -294,7 +293,7 @@ namespace Ivrresponder
                     moDataadapter.SelectCommand.Parameters.Add("booktypecode", (object)tcBooktypecode ?? DBNull.Value);
                 }
                 Int32 lnDataTableFillResult = moDataadapter.Fill(mDataTable);
-                gcErrormessage = "getNoDeliveryInformation , Total Records :" + mDataTable.Rows.Count.ToString();
+                gcErrormessage = "OK getNoDeliveryInformation , Total Records :" + mDataTable.Rows.Count.ToString();
                 return mDataTable;
 
             }
@@ -305,7 +304,7 @@ namespace Ivrresponder
                 {
                     if (Regex.Match(err.StackTrace, @"line (\d+)").Index > 0)
                     {
-                        lnStarthere = Convert.ToInt32(err.StackTrace.Substring(err.StackTrace.IndexOf("line") + 6));
+                        lnStarthere = Convert.ToInt32(err.StackTrace.Substring(err.StackTrace.IndexOf("line") + 5));
                     }
                 }
                 gcErrormessage = "Error Number :" + err.Message + Environment.NewLine + "Method name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Line :" + lnStarthere;

@@ -507,9 +507,9 @@ namespace Ivrresponder
                 {
                     if (Regex.Match(e9.StackTrace, "line", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.CultureInvariant).Index > 0)
                     {
-                        // This takes the text that starts six characters after the first
+                        // This takes the text that starts five characters after the first
                         // case-sensitive "line" in the trace and converts it to an integer.
-                        LineNum = Convert.ToInt32(e9.StackTrace.Substring(e9.StackTrace.IndexOf("line", 0) + 6));
+                        LineNum = Convert.ToInt32(e9.StackTrace.Substring(e9.StackTrace.IndexOf("line", 0) + 5));
                     }
                 }
 

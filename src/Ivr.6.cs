@@ -12,7 +12,7 @@ namespace Ivrresponder
         /// asset_type. If broker_flag matches but asset_type does not, the result stays 0. An
         /// unmatched broker_flag goes to the default branch. Any exception is logged and gives 0.
         /// </summary>
-        private double Calculate_Value(double value, string broker_flag, string asset_type, double quantity)
+        private double Convertexchangevalue(double value, string broker_flag, string asset_type, double quantity)
         {
             double NewValue;
             try
@@ -76,7 +76,7 @@ namespace Ivrresponder
                         eline = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("Ivr.cs:line ", 0) + 6, ex.StackTrace.Length - ex.StackTrace.IndexOf("Ivr.cs:line ", 0) - 6));
                     }
                 }
-                // The function name comes from reflection and reads Calculate_Value. The log call
+                // The function name comes from reflection and reads Convertexchangevalue. The log call
                 // below passes its own fixed label instead.
                 gcErrormessage = "Error : " + ex.Message + Environment.NewLine + " In Function : " + System.Reflection.MethodInfo.GetCurrentMethod().Name + "() in" + " Line " + eline;
                 // Closes the shared connection only if it is open, so the caller has to reopen

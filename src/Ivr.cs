@@ -6,7 +6,7 @@ using Oracle.DataAccess.Client;
 using System.Text.RegularExpressions;
 namespace Ivrresponder
 {
-    public class Ivr
+    public partial class Ivr
     {
         public string gcErrormessage, gcBranchid, gcBranchcode, gcFirmnumber, gcFinancialyear;
         public DateTime gdlogindate;
@@ -58,7 +58,7 @@ namespace Ivrresponder
                     gcConn.Close();
                     return "Network error";
                 }
-                int tnSessionID = -1;
+                int tnSessionID = tndatasessionid;
                 DataTable ldtSession = new DataTable();
                 DataTable ldtSubbroker = new DataTable();
                 lcSelect = "";
@@ -81,7 +81,9 @@ namespace Ivrresponder
                 #region Subbroker code
                 lcSelect = "";
                 lcSelect += " Select (case branchCode||cltcode when '*' then 'Y' else 'N' END) as GlobalClient";
+                lcSelect += " from   Session_ref Where Sessionid=:sessionid";
                 moDataadapter = new OracleDataAdapter(lcSelect, gcConn);
+                moDataadapter.SelectCommand.Parameters.Add("sessionid", tnSessionID);
                 moDataadapter.Fill(ldtSubbroker);
                 #endregion
                 gcErrormessage = "";
@@ -235,6 +237,7 @@ namespace Ivrresponder
                 lcSelect += " select TO_CHAR(SEGMENT)||TO_CHAR(EXCHCODE)||TO_CHAR(EXCHINST)||TO_CHAR(SERIES)||TO_CHAR(COMPANYNAME)||TO_CHAR(SCRIPCODE)||TO_CHAR(SCRIPNAME)";
                 lcSelect += "||TO_CHAR(ISSUERATE)||TO_CHAR(ISSUEDATE)||TO_CHAR(TICKERSYMBOL)||TO_CHAR(INSTRUMENTTYPE)||TO_CHAR(BONDTYPE)||TO_CHAR(ISINCODE)";
                 lcSelect += "||TO_CHAR(NEXTINTERESTDATE)||TO_CHAR(INTERESTPAYMENT)||TO_CHAR(MATURITYDATE)||TO_CHAR(EXTENDMATDATE)||TO_CHAR(CONFIRMMATDT)||TO_CHAR(FACEVALUE) as COMBINEDVALUE ";
+                lcSelect += ",ISINCODE as ISIN,SCRIPNAME ";
                 lcSelect = lcSelect + "  from   isinmaster where settor=:firmnumber";
                 lcSelect = lcSelect + tcMainstring + tcSubstring + " ";
                 lcSelect += "  and exchinst !='TD'  ";
@@ -244,7 +247,7 @@ namespace Ivrresponder
                 loCommand.Parameters.Add("firmnumber", (object)gcFirmnumber ?? DBNull.Value);
                 moDataadapter = new OracleDataAdapter(loCommand);
                 int n = moDataadapter.Fill(ldtisinmaster);
-                gcErrormessage = "Total rows fetched from Database server: " + ldtisinmaster.Rows.Count.ToString();
+                gcErrormessage = "OK Total rows fetched from Database server: " + ldtisinmaster.Rows.Count.ToString();
                 return ldtisinmaster.DefaultView.ToTable();
             }
             catch (Exception ex)
@@ -337,16 +340,19 @@ namespace Ivrresponder
                         loParameters.Add(new OracleParameter("booktype", (object)tcBooktypecode ?? DBNull.Value));
                         lcSelect += "Group By s.prodcode,d3.exchcode,d3.isin) Y on (y.prodcode=isin.prodcode AND y.exchcode=isin.exchinst and y.isin=isin.isincode)";
                         lcSelect += "  WHERE fullstk <>0 ";
+                        lcSelect += "  Group By Substr(COMPANYNAME,1,40)";
                         lcSelect = lcSelect + "  ORDER BY Substr(COMPANYNAME,1,40)";
                         break;
                     case 2:
                         lcSelect = "";
                         lcSelect += " Select DISTINCT Substr(comp,1,40) as COMPANYNAME,(nvl(sum(qty),0)-nvl(sum(blankqty),0)) as Fullstk";
+                        lcSelect += ",stk.isin,stk.exchcode,stk.booktype";
                         lcSelect += " from   STKLIMIT STK, COMPMAST MST";
                         lcSelect += "  WHERE stk.sycode = mst.sycode";
                         lcSelect = lcSelect + "  AND stk.settor=:firmnumber";
                         lcSelect += "  AND stk.sycode <> 0";
                         lcSelect = lcSelect + " Group BY  mst.comp";
+                        lcSelect += ",stk.isin,stk.exchcode,stk.booktype";
                         lcSelect = lcSelect + " ORDER BY Substr(comp,1,40)";
                         break;
                     case 6:
@@ -367,7 +373,7 @@ namespace Ivrresponder
                 moDataadapter.Fill(ldtCompany);
                 if (tnFullstkcode >= 0)
                 {
-                    gcErrormessage = "Total rows fetched from Database server: " + ldtCompany.Rows.Count.ToString();
+                    gcErrormessage = "OK Total rows fetched from Database server: " + ldtCompany.Rows.Count.ToString();
                     return ldtCompany;
                 }
                 gcErrormessage = "Total rows fetched from Database server: 0";

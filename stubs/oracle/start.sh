@@ -1,0 +1,43 @@
+#!/usr/bin/env bash
+# Stand-in for the Oracle server: starts a private PostgreSQL on 127.0.0.1 with password login, creates the
+# user and database, loads compat.sql, then db/schema.sql. Safe to run again.
+#   IVR_DB_PORT (55432), IVR_DB_DATA (stubs/oracle/data), IVR_DB_NAME, IVR_DB_USER, IVR_DB_PASSWORD (ivr)
+set -euo pipefail
+here=$(cd "$(dirname "$0")" && pwd)
+top=$(cd "$here/../.." && pwd)
+port=${IVR_DB_PORT:-55432}
+data=${IVR_DB_DATA:-$here/data}
+name=${IVR_DB_NAME:-ivr}
+user=${IVR_DB_USER:-ivr}
+password=${IVR_DB_PASSWORD:-ivr}
+
+if ! ls -d /usr/lib/postgresql/*/bin >/dev/null 2>&1; then
+  apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq postgresql >/dev/null
+fi
+bin=$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -n 1)
+as_owner() { if [ "$(id -u)" = 0 ]; then runuser -u postgres -- "$@"; else "$@"; fi; }
+
+if [ "$(id -u)" = 0 ] && ! runuser -u postgres -- test -x "$(dirname "$data")"; then
+  data=/var/tmp/ivr-oracle-data   # the checkout is out of the server user's reach
+fi
+mkdir -p "$data"
+[ "$(id -u)" = 0 ] && chown postgres: "$data" && chmod 700 "$data"
+if [ ! -f "$data/PG_VERSION" ]; then
+  as_owner "$bin/initdb" -D "$data" -U postgres --auth-local=trust --auth-host=scram-sha-256 >/dev/null
+fi
+if ! "$bin/pg_isready" -q -h 127.0.0.1 -p "$port"; then
+  as_owner "$bin/pg_ctl" -D "$data" -l "$data/server.log" -w \
+    -o "-h 127.0.0.1 -p $port -k /tmp" start >/dev/null
+fi
+
+admin() { as_owner "$bin/psql" -h /tmp -p "$port" -U postgres -v ON_ERROR_STOP=1 -qAt "$@"; }
+if [ -z "$(admin -c "select 1 from pg_roles where rolname='$user'")" ]; then
+  admin -c "create role \"$user\" login password '$password'"
+fi
+if [ -z "$(admin -c "select 1 from pg_database where datname='$name'")" ]; then
+  admin -c "create database \"$name\" owner \"$user\""
+fi
+export PGOPTIONS="-c client_min_messages=warning"
+for file in "$here/compat.sql" "$top/db/schema.sql"; do
+  PGPASSWORD=$password "$bin/psql" -h 127.0.0.1 -p "$port" -U "$user" -d "$name" -v ON_ERROR_STOP=1 -q -f "$file"
+done
