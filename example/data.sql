@@ -1,7 +1,4 @@
 -- The example's sample rows: firm 0013, client C7 of branch B1, session 1.
-truncate session_ref, isinmaster, stklimit, scrip1, lzsaud_file, lzpro_file, compmast, datasession, closingscripwiserate,
-  scripwiserate_derivatives, mark.beneficiarymaster, mark.nodeliveryinformation, holding, area, trans, sharesmovement, poa, demattrans;
-
 insert into session_ref values (1, '127.0.0.1', 'B1', 'C7');
 insert into isinmaster (settor, segment, exchcode, exchinst, series, company, companyname, scripcode, scripname, issuerate, issuedate, isincode, facevalue, prodcode) values
   ('0013', 'CM', 'NSE', 'NSE', 'EQ', 'OMEGA', 'OMEGA INDUSTRIES', '532001', 'OMEGA', 5, '2010-05-05', 'INE059B01016', 10, 'P9'),

@@ -1,7 +1,4 @@
 -- The tests' rows: firm 0013, client C1 of branch B1, session 1.
-truncate session_ref, isinmaster, stklimit, scrip1, lzsaud_file, lzpro_file, compmast, datasession, closingscripwiserate,
-  scripwiserate_derivatives, mark.beneficiarymaster, mark.nodeliveryinformation, holding, area, trans, sharesmovement, poa, demattrans;
-
 insert into session_ref values (1, '127.0.0.1', '*', ''), (2, '127.0.0.2', 'B1', 'C1');
 
 insert into isinmaster (settor, segment, exchcode, exchinst, series, company, companyname, scripcode, scripname, issuerate, issuedate, isincode, facevalue, prodcode) values

@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Stand-in for the Oracle server: starts a private PostgreSQL on 127.0.0.1 with password login, creates the
-# user and database, loads compat.sql, then db/schema.sql. Safe to run again.
+# user and a new database, loads compat.sql, then db/schema.sql. Safe to run again.
 #   IVR_DB_PORT (55432), IVR_DB_DATA (stubs/oracle/data), IVR_DB_NAME, IVR_DB_USER, IVR_DB_PASSWORD (ivr)
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
@@ -34,9 +34,9 @@ admin() { as_owner "$bin/psql" -h /tmp -p "$port" -U postgres -v ON_ERROR_STOP=1
 if [ -z "$(admin -c "select 1 from pg_roles where rolname='$user'")" ]; then
   admin -c "create role \"$user\" login password '$password'"
 fi
-if [ -z "$(admin -c "select 1 from pg_database where datname='$name'")" ]; then
-  admin -c "create database \"$name\" owner \"$user\""
-fi
+# A new database each time, so that it always holds the schema of this checkout.
+admin -c "drop database if exists \"$name\" with (force)"
+admin -c "create database \"$name\" owner \"$user\""
 export PGOPTIONS="-c client_min_messages=warning"
 for file in "$here/compat.sql" "$top/db/schema.sql"; do
   PGPASSWORD=$password "$bin/psql" -h 127.0.0.1 -p "$port" -U "$user" -d "$name" -v ON_ERROR_STOP=1 -q -f "$file"
