@@ -17,6 +17,7 @@ Console.WriteLine("WriteToErrorLog: " + AppContext.BaseDirectory + "ErrorLogs/Er
 Show("getIsinmaster", loIvr.getIsinmaster(1, 1, "", "", "", "Oracle", 1));
 Show("CompanyforExchange_Booktype angle 1", loIvr.CompanyforExchange_Booktype("", "", 1, "", 1, 1, "", 1));
 Show("CompanyforExchange_Booktype angle 1, NSE N1", loIvr.CompanyforExchange_Booktype("NSE", "N1", 1, "", 1, 1, "", 1));
+Show("CompanyforExchange_Booktype angle 1, NSE D3", loIvr.CompanyforExchange_Booktype("NSE", "D3", 1, "", 1, 1, "", 1));
 Show("CompanyforExchange_Booktype angle 2", loIvr.CompanyforExchange_Booktype("", "", 1, "", 1, 1, "", 2));
 Show("CompanyforExchange_Booktype angle 6", loIvr.CompanyforExchange_Booktype("", "", 1, "", 1, 1, "", 6));
 Show("Closingmarketrate cash, angle 1", loIvr.Closingmarketrate(1, false, 1));

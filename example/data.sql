@@ -3,8 +3,10 @@ insert into session_ref values (1, '127.0.0.1', 'B1', 'C7');
 insert into isinmaster (settor, segment, exchcode, exchinst, series, company, companyname, scripcode, scripname, issuerate, issuedate, isincode, facevalue, prodcode) values
   ('0013', 'CM', 'NSE', 'NSE', 'EQ', 'OMEGA', 'OMEGA INDUSTRIES', '532001', 'OMEGA', 5, '2010-05-05', 'INE059B01016', 10, 'P9'),
   ('0013', 'CM', 'BSE', 'BSE', 'EQ', 'SIGMA', 'SIGMA POWER', '532002', 'SIGMA', 8, '2011-06-06', 'INE127E01012', 10, 'P9');
-insert into scrip1 values ('NSE', 11, 'P9', 'INE059B01016'), ('BSE', 12, 'P9', 'INE127E01012');
-insert into stklimit values ('0013', 'NSE', 'N1', 11, 'INE059B01016', 400, 40), ('0013', 'BSE', 'N1', 12, 'INE127E01012', 250, 0);
+insert into scrip1 values ('NSE', 11, 'P9', 'INE059B01016'), ('BSE', 12, 'P9', 'INE127E01012'), ('NSE', 13, 'P9', 'INE059B01016');
+insert into stklimit values ('0013', 'NSE', 'N1', 11, 'INE059B01016', 400, 40), ('0013', 'BSE', 'N1', 12, 'INE127E01012', 250, 0),
+  ('0013', 'NSE', 'D3', 13, 'INE059B01016', 60, 0);
+insert into lzpro_file values ('NSE', 'N1', 'INE059B01016');
 insert into compmast values ('0013', 11, 'OMEGA INDUSTRIES'), ('0013', 12, 'SIGMA POWER');
 insert into datasession values (7);
 insert into closingscripwiserate values (7, '0013', 'NSE', 'S', 'INE059B01016', 0, ' ', 'OMEGA INDUSTRIES', 212.5, 0.5),

@@ -119,13 +119,17 @@ namespace Ivrresponder.Tests
         }
 
         [Fact]
-        public void CompanyforExchange_Booktype_angle_1_by_exchange_and_book_type()
+        public void CompanyforExchange_Booktype_angle_1_by_exchange_and_book_type_and_D3_with_its_lazy_files()
         {
             Ivr loIvr = Connect();
             DataTable loStock = loIvr.CompanyforExchange_Booktype("NSE", "N1", 1, "", 1, 1, "", 1);
             Assert.Equal(new[] { "ALPHA LTD", "BETA LTD" }, Column(loStock, "COMPANYNAME"));
             Assert.Equal(new[] { "90", "50" }, Column(loStock, "FULLSTK"));
             Assert.Equal(new[] { "10", "0" }, Column(loIvr.CompanyforExchange_Booktype("NSE", "N1", 0, "", 1, 1, "", 1), "FULLSTK"));
+            // Book type D3: only the stock whose ISIN stands in a lazy file for NSE and N1.
+            loStock = loIvr.CompanyforExchange_Booktype("NSE", "D3", 1, "", 1, 1, "", 1);
+            Assert.Equal(new[] { "ALPHA LTD" }, Column(loStock, "COMPANYNAME"));
+            Assert.Equal(new[] { "30" }, Column(loStock, "FULLSTK"));
         }
 
         [Fact]

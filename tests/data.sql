@@ -6,11 +6,13 @@ insert into isinmaster (settor, segment, exchcode, exchinst, series, company, co
   ('0013', 'CM', 'NSE', 'NSE', 'EQ', 'BETA', 'BETA LTD', '500002', 'BETA EQ', 20, '2002-02-02', 'INE636A01022', 2, 'P1'),
   ('0013', 'CM', 'NSE', 'TD', 'EQ', 'GAMMA', 'GAMMA LTD', '500003', 'GAMMA TD', 30, '2003-03-03', 'INE151A01013', 3, 'P1'),
   ('0099', 'CM', 'NSE', 'NSE', 'EQ', 'DELTA', 'DELTA LTD', '500004', 'DELTA EQ', 40, '2004-04-04', 'INE969B01016', 4, 'P1');
-insert into scrip1 values ('NSE', 1, 'P1', 'INE477A01020'), ('NSE', 2, 'P1', 'INE636A01022'), ('NSE', 3, 'P1', 'INE477A01020');
--- sycode 3 has no COMPMAST row: its D3 stock stays out of angle 2.
+insert into scrip1 values ('NSE', 1, 'P1', 'INE477A01020'), ('NSE', 2, 'P1', 'INE636A01022'), ('NSE', 3, 'P1', 'INE477A01020'),
+  ('NSE', 4, 'P1', 'INE636A01022');
+-- sycodes 3 and 4 have no COMPMAST row: their D3 stock stays out of angle 2. Only ALPHA stands in a lazy file for NSE N1.
 insert into stklimit values ('0013', 'NSE', 'N1', 1, 'INE477A01020', 100, 10), ('0013', 'NSE', 'N1', 2, 'INE636A01022', 50, 0),
-  ('0013', 'NSE', 'D3', 3, 'INE477A01020', 30, 0), ('0099', 'NSE', 'N1', 1, 'INE477A01020', 500, 0);
+  ('0013', 'NSE', 'D3', 3, 'INE477A01020', 30, 0), ('0013', 'NSE', 'D3', 4, 'INE636A01022', 40, 0), ('0099', 'NSE', 'N1', 1, 'INE477A01020', 500, 0);
 insert into lzsaud_file values ('NSE', 'N1', 'INE477A01020');
+insert into lzpro_file values ('NSE', 'N2', 'INE636A01022');
 insert into compmast values ('0013', 1, 'ALPHA LTD'), ('0013', 2, 'BETA LTD'), ('0099', 9, 'OTHER LTD');
 
 insert into datasession values (1), (2);
