@@ -60,10 +60,7 @@ namespace Ivrresponder
                                 lcSql = lcSql + "'KANPUR ELECTRICITY SUPPLY CO.','UJJAIN MACCAS G.M.NENAGO NSMLT',";
                                 lcSql = lcSql + "'D.C.M. LTD.','DCW LTD.',";
                                 lcSql = lcSql + "'INTERNATIONAL ANIMANTION','INTERNATIONAL ANIMATION',";
-                                // This decode has no default argument, so any company name not in
-                                // the list comes back null, unlike the cash query, which falls
-                                // back to companyname.
-                                lcSql = lcSql + "'C.G.RATHI INDUSTRIES','C.G RATHI INDUSTRIES') as companyname ";
+                                lcSql = lcSql + "'C.G.RATHI INDUSTRIES','C.G RATHI INDUSTRIES',companyname) as companyname ";
                                 lcSql = lcSql + "from scripwiserate_derivatives where datasessionid=mMax(DataSessionID) ";
                                 lcSql = lcSql + "and exchangecode='NSE' and booktypecode='S'";
                                 lcSql = lcSql + "group by isin,dp_transactiontype,companyname,(Closingrate+netcashamountpu),scripcode";
@@ -105,7 +102,7 @@ namespace Ivrresponder
                                 lcSql = lcSql + "'KANPUR ELECTRICITY SUPPLY CO.','UJJAIN MACCAS G.M.NENAGO NSMLT',";
                                 lcSql = lcSql + "'D.C.M. LTD.','DCW LTD.',";
                                 lcSql = lcSql + "'INTERNATIONAL ANIMANTION','INTERNATIONAL ANIMATION',";
-                                lcSql=lcSql + "'C.G.RATHI INDUSTRIES','C.G RATHI INDUSTRIES') as companyname ";
+                                lcSql=lcSql + "'C.G.RATHI INDUSTRIES','C.G RATHI INDUSTRIES',companyname) as companyname ";
                                 lcSql=lcSql + "from scripwiserate_derivatives where datasessionid=mMax(DataSessionID) ";
                                 lcSql=lcSql + "and exchangecode='NSE' and booktypecode='S' and isin in('IN0002400011','INE095A01012','INE238A01034',";
                                 lcSql=lcSql + "'INE155A01022','INE092A01019','INE437A01024','INE062A01012','INE733E01010','INE021A01026','INE044A01036',";
@@ -154,10 +151,9 @@ namespace Ivrresponder
                 {
                     if (Regex.Match(err.StackTrace, @"line (\d+)").Index > 0)
                     {
-                        // The substring starts 5 characters past "line", at the number, and it runs
-                        // to the end of the trace, so any text after the digits throws again inside
-                        // this handler.
-                        lnStarthere = Convert.ToInt32(err.StackTrace.Substring(err.StackTrace.IndexOf("line") + 5));
+                        // The number is the digits after the first "line ", so the frames after it
+                        // are left out.
+                        lnStarthere = Convert.ToInt32(Regex.Match(err.StackTrace, @"line (\d+)").Groups[1].Value);
                     }
                 }
                 gcErrormessage = "Error Number :" + err.Message + Environment.NewLine + "Method name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Line :" + lnStarthere;
@@ -228,7 +224,7 @@ namespace Ivrresponder
         {
             if (Regex.Match(err.StackTrace, @"line (\d+)").Index > 0)
             {
-                lnStarthere = Convert.ToInt32(err.StackTrace.Substring(err.StackTrace.IndexOf("line") + 5));
+                lnStarthere = Convert.ToInt32(Regex.Match(err.StackTrace, @"line (\d+)").Groups[1].Value);
             }
         }
         gcErrormessage = "Error Number :" + err.Message + Environment.NewLine + "Method name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Line :" + lnStarthere;
@@ -304,7 +300,7 @@ namespace Ivrresponder
                 {
                     if (Regex.Match(err.StackTrace, @"line (\d+)").Index > 0)
                     {
-                        lnStarthere = Convert.ToInt32(err.StackTrace.Substring(err.StackTrace.IndexOf("line") + 5));
+                        lnStarthere = Convert.ToInt32(Regex.Match(err.StackTrace, @"line (\d+)").Groups[1].Value);
                     }
                 }
                 gcErrormessage = "Error Number :" + err.Message + Environment.NewLine + "Method name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Line :" + lnStarthere;

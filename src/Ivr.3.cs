@@ -879,7 +879,7 @@ namespace Ivrresponder
                     }
                 }
                 loDaresult.DefaultView.Sort = Ivrconstants.ivrlibrary.ivrlibrary.cFoliocontinousasccending;
-                gcErrormessage = Ivrconstants.ivrlibrary.ivrlibrary.cRecordcount + loDaresult.Rows.Count.ToString();
+                gcErrormessage = Ivrconstants.ivrlibrary.ivrlibrary.cRecordcount + loDaresult.DefaultView.Count.ToString();
                 StackTrace t = new StackTrace();
                 if (t.GetFrame(1).GetMethod().Name.ToString().ToUpper().Trim() != Ivrconstants.ivrlibrary.ivrlibrary.cWork)
                 {
@@ -897,7 +897,7 @@ namespace Ivrresponder
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, Ivrconstants.ivrlibrary.ivrlibrary.cTicks).Index > 0)
                     {
-                        lnIndex = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(Ivrconstants.ivrlibrary.ivrlibrary.cLfline, 0) + 6));
+                        lnIndex = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, Ivrconstants.ivrlibrary.ivrlibrary.cTicks).Groups[1].Value);
                     }
                 }
                 gcErrormessage = Ivrconstants.ivrlibrary.ivrlibrary.tcAbort + ex.Message + System.Environment.NewLine + Ivrconstants.ivrlibrary.ivrlibrary.cErrormethod + System.Reflection.MethodBase.GetCurrentMethod().Name + Ivrconstants.ivrlibrary.ivrlibrary.cAtline + lnIndex;

@@ -27,9 +27,9 @@ namespace Ivrresponder
 
                 retstring = "";
                 tableslist = new DataTable();
-                // tableslist now refers to the caller's toDbfalias, not a copy, so the Clear() in
-                // the default branch empties the caller's table.
-                tableslist = toDbfalias;
+                // tableslist is a copy of the caller's toDbfalias, so the Clear() in the default
+                // branch leaves the caller's table as it is.
+                tableslist = toDbfalias.Copy();
                 rowcount = tableslist.Rows.Count;
                 // Codes are trimmed for matching here, so " Sex " takes the "Sex" branch.
                 switch (tcScripcode.Trim())
@@ -101,9 +101,7 @@ namespace Ivrresponder
                         retstring = tcScripcode;
                         break;
                     default:
-                        // This empties toDbfalias, which is the same object as tableslist. Any
-                        // later caller that passes the same table sees zero rows and gets "" for
-                        // the fixed codes.
+                        // This empties the copy of toDbfalias, not the caller's table.
                         tableslist.Clear();
                         // From here on, tableslist and rowcount describe the second table,
                         // toChgDbfalias.
@@ -507,9 +505,9 @@ namespace Ivrresponder
                 {
                     if (Regex.Match(e9.StackTrace, "line", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.CultureInvariant).Index > 0)
                     {
-                        // This takes the text that starts five characters after the first
-                        // case-sensitive "line" in the trace and converts it to an integer.
-                        LineNum = Convert.ToInt32(e9.StackTrace.Substring(e9.StackTrace.IndexOf("line", 0) + 5));
+                        // This takes the digits after the first "line " in the trace, and leaves
+                        // 0 where none follow.
+                        int.TryParse(Regex.Match(e9.StackTrace, @"line (\d+)").Groups[1].Value, out LineNum);
                     }
                 }
 

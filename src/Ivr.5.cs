@@ -181,7 +181,7 @@ namespace Ivrresponder
                     else
                     {
                         lcDatefilter = " AND " + lcTablename + ".SAUDATE BETWEEN '" + tdStartdate.ToString("dd/MMM/yyyy") + "'";
-                        lcDatefilter = lcDatefilter + " AND " + lcTablename + ".SAUDATE BETWEEN '" + tdEnddate.ToString("dd/MMM/yyyy") + "'";
+                        lcDatefilter = lcDatefilter + " AND '" + tdEnddate.ToString("dd/MMM/yyyy") + "'";
                     }
                 }
                 else
@@ -192,8 +192,8 @@ namespace Ivrresponder
                     }
                     else
                     {
-                        lcDatefilter = " AND MST_EXCHBILLALLOC.AUCDATE BETWEEN " + tdStartdate.ToString("dd/MMM/yyyy") + "'";
-                        lcDatefilter = lcDatefilter + " AND MST_EXCHBILLALLOC.AUCDATE BETWEEN " + tdEnddate.ToString("dd/MMM/yyyy") + "'";
+                        lcDatefilter = " AND MST_EXCHBILLALLOC.AUCDATE BETWEEN '" + tdStartdate.ToString("dd/MMM/yyyy") + "'";
+                        lcDatefilter = lcDatefilter + " AND '" + tdEnddate.ToString("dd/MMM/yyyy") + "'";
                     }
                 }
 
@@ -204,7 +204,7 @@ namespace Ivrresponder
                 else
                 {
                     lcCounterdatefilter = " AND " + lcCountertablename + ".SAUDATE BETWEEN '" + tdStartdate.ToString("dd/MMM/yyyy") + "'";
-                    lcCounterdatefilter = lcCounterdatefilter + " AND " + lcCountertablename + ".SAUDATE BETWEEN '" + tdEnddate.ToString("dd/MMM/yyyy") + "'";
+                    lcCounterdatefilter = lcCounterdatefilter + " AND '" + tdEnddate.ToString("dd/MMM/yyyy") + "'";
                 }
 
                 lcClntfilter = "";
@@ -261,6 +261,7 @@ namespace Ivrresponder
                 lcGroupextra = null;
                 lcExtrafields = string.Empty;
                 lcExtrafilter = string.Empty;
+                lcSql = "";
 
                 switch (lnAngle)
                 {
@@ -737,7 +738,7 @@ namespace Ivrresponder
                     }
 
                     lnKeyflag = 0;
-                    if (lnAngle == 10 || lnAngle == 11 || lnAngle == 39 || lnAngle == 46 || lnAngle == 20 || lnAngle == 32 || lnAngle == 100 || lnAngle == 200 || lnAngle == 239 || lnAngle == 246 || lnAngle == 232 || lnAngle == 42 || lnAngle == 47)
+                    if (lnAngle == 10 || lnAngle == 39 || lnAngle == 46 || lnAngle == 20 || lnAngle == 32 || lnAngle == 100 || lnAngle == 200 || lnAngle == 239 || lnAngle == 246 || lnAngle == 232 || lnAngle == 42 || lnAngle == 47)
                     {
                         if ((lnAngle == 32 && Convert.ToDouble(loOsrow[""]) != 0d) || (lnAngle == 232 && Convert.ToDouble(loOsrow[""]) != 0d) || (lnAngle == 42 && Convert.ToDouble(loOsrow[""]) != 0d))
                         {

@@ -144,13 +144,15 @@ namespace Ivrresponder
                     gcErrormessage = gcErrormessage + Environment.NewLine + e.Message;
                 }
 
+                if (gcConn.State == ConnectionState.Open) { gcConn.Close(); }
                 return "Connection failed.";
             }
             catch (Exception ex)
             {
                 int tnLineNo = 0;
-                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { tnLineNo = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6)); } }
+                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { tnLineNo = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value); } }
                 gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error occurred in: " + MethodInfo.GetCurrentMethod().Name + " on line no " + tnLineNo;
+                if (gcConn.State == ConnectionState.Open) { gcConn.Close(); }
                 WriteToErrorLog("Initconnection", ex.StackTrace, gcErrormessage, tcFirmnumber, "");
                 return null;
             }
@@ -203,7 +205,7 @@ namespace Ivrresponder
             catch (Exception ex)
             {
                 int tnLineNo = 0;
-                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { tnLineNo = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6)); } }
+                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { tnLineNo = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value); } }
                 gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error occurred in: " + MethodInfo.GetCurrentMethod().Name + " on line no " + tnLineNo;
                 if (gcConn.State == ConnectionState.Open)
                 {
@@ -253,7 +255,7 @@ namespace Ivrresponder
             catch (Exception ex)
             {
                 int tnLineNo = 0;
-                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { tnLineNo = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6)); } }
+                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { tnLineNo = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value); } }
                 gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error occurred in: " + MethodInfo.GetCurrentMethod().Name + " on line no " + tnLineNo;
                 if (gcConn.State == ConnectionState.Open)
                 {
@@ -386,7 +388,7 @@ namespace Ivrresponder
             catch (Exception ex)
             {
                 int tnLineNo = 0;
-                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { tnLineNo = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6)); } }
+                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { tnLineNo = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value); } }
                 gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error occurred in: " + MethodInfo.GetCurrentMethod().Name + " on line no " + tnLineNo;
                 if (gcConn.State == ConnectionState.Open)
                 {

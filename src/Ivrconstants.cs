@@ -12,7 +12,6 @@ namespace Ivrconstants.ivrlibrary
         public const string cOpennotm = "Not connected to server.";
         public const string cRecordcount = "OK Total rows fetched from Database server: ";
         public const string cTicks = @":line (\d+)$";
-        public const string cLfline = ":line";
         public const string tcAbort = "Error: ";
         public const string cErrormethod = "Error occurred in: ";
         public const string cAtline = " on line no ";

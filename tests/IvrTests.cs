@@ -149,8 +149,11 @@ namespace Ivrresponder.Tests
             Ivr loIvr = Connect();
             DataTable loRates = loIvr.Closingmarketrate(1, true, 1);
             Assert.Equal(new[] { "INE002A01018 ", "INE002A01018 17 2026-12-31", "INE111Z01011 " }, Column(loRates, "SCRIPCODE"));
-            Assert.Equal(new[] { "", "C.G RATHI INDUSTRIES", "" }, Column(loRates, "COMPANYNAME"));
-            Assert.Equal(new[] { "INE002A01018 ", "INE002A01018 17 2026-12-31" }, Column(loIvr.Closingmarketrate(1, true, 2), "SCRIPCODE", true));
+            // A name off the decode's list is kept as it is.
+            Assert.Equal(new[] { "OTHER CO", "C.G RATHI INDUSTRIES", "Q LTD" }, Column(loRates, "COMPANYNAME"));
+            loRates = loIvr.Closingmarketrate(1, true, 2);
+            Assert.Equal(new[] { "INE002A01018 ", "INE002A01018 17 2026-12-31" }, Column(loRates, "SCRIPCODE", true));
+            Assert.Equal(new[] { "C.G RATHI INDUSTRIES", "OTHER CO" }, Column(loRates, "COMPANYNAME", true));
         }
 
         [Fact]
@@ -188,8 +191,9 @@ namespace Ivrresponder.Tests
             Assert.Equal("Ticker", loIvr.getdescription(" Symbol ", loFirst, loSecond));
             Assert.Equal(" Scripcode", loIvr.getdescription(" Scripcode", loFirst, loSecond));
             Assert.Equal("Board of directors", loIvr.getdescription("Cboard", loFirst, loSecond));
-            Assert.Empty(loFirst.Rows);
-            Assert.Equal("", loIvr.getdescription("Symbol", loFirst, loSecond));
+            // The caller's first table keeps its rows after a code that reads the second one.
+            Assert.Equal("Ticker", loIvr.getdescription("Symbol", loFirst, loSecond));
+            Assert.Equal("", loIvr.getdescription("Symbol", loFirst.Clone(), loSecond));
             Assert.Equal("Company code", loIvr.getdescription("Ccode", loFirst, loSecond));
             Assert.Equal("", loIvr.getdescription("Cnothing", loFirst, loSecond));
             Assert.Equal("", loIvr.gcErrormessage);
