@@ -1,7 +1,7 @@
 namespace Ivrconstants.ivrlibrary
 {
     /// <summary>
-    /// The constants that NetFinalDelivery (Ivr.3.cs) reads: its messages, the values it compares, the
+    /// The constants that NetFinalDelivery reads: its messages, the values it compares, the
     /// column names of its tables and the fragments that it joins, in order, into its SQL over db/schema.sql.
     /// </summary>
     public static class ivrlibrary
