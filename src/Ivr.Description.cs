@@ -1,9 +1,6 @@
 using System;
 using System.Data;
-using System.Data.OleDb;
 using System.Text.RegularExpressions;
-using System.Data.Common;
-using Oracle.DataAccess.Client;
 
 namespace Ivrresponder
 {
