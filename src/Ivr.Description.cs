@@ -23,7 +23,6 @@ namespace Ivrresponder
                 DataRow[] foundRows;
 
                 retstring = "";
-                tableslist = new DataTable();
                 // tableslist is a copy of the caller's toDbfalias, so the Clear() in the default
                 // branch leaves the caller's table as it is.
                 tableslist = toDbfalias.Copy();
@@ -105,7 +104,6 @@ namespace Ivrresponder
                         tableslist = toChgDbfalias;
                         rowcount = tableslist.Rows.Count;
                         chgrowindex = 0;
-                        foundRows = null;
                         // Single quotes are doubled so a code containing an apostrophe is matched
                         // literally in the DataTable filter expression. The untrimmed code is used
                         // here, so a code with surrounding spaces matches no D_field that lacks
@@ -492,25 +490,25 @@ namespace Ivrresponder
 
                 return retstring;
             }
-            catch (System.Exception e9)
+            catch (System.Exception ex)
             {
                 Int32 LineNum;
                 LineNum = 0;
                 // The line number is taken from the stack trace only when it contains "line",
                 // which is present when debug symbols are available. Otherwise it stays 0.
-                if (Regex.IsMatch(e9.StackTrace, "line", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.CultureInvariant))
+                if (Regex.IsMatch(ex.StackTrace, "line", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.CultureInvariant))
                 {
-                    if (Regex.Match(e9.StackTrace, "line", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.CultureInvariant).Index > 0)
+                    if (Regex.Match(ex.StackTrace, "line", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.CultureInvariant).Index > 0)
                     {
                         // This takes the digits after the first "line " in the trace, and leaves
                         // 0 where none follow.
-                        int.TryParse(Regex.Match(e9.StackTrace, @"line (\d+)").Groups[1].Value, out LineNum);
+                        int.TryParse(Regex.Match(ex.StackTrace, @"line (\d+)").Groups[1].Value, out LineNum);
                     }
                 }
 
                 // The message holds the exception text, this method's name as reported by
                 // reflection, and the line number, which is 0 when none was found.
-                gcErrormessage = "錯誤原因" + "：" + e9.Message + Environment.NewLine + "錯誤發生檔案及方法：" + System.Reflection.MethodBase.GetCurrentMethod().Name + "發生行數：" + LineNum;
+                gcErrormessage = "錯誤原因" + "：" + ex.Message + Environment.NewLine + "錯誤發生檔案及方法：" + System.Reflection.MethodBase.GetCurrentMethod().Name + "發生行數：" + LineNum;
 
                 // The shared connection is closed on any failure so it is not left open. Callers
                 // that reuse gcConn must be prepared to reopen it.
@@ -519,7 +517,7 @@ namespace Ivrresponder
                     gcConn.Close();
                 }
                 // The stack trace and the composed message are logged against gcFirmnumber.
-                WriteToErrorLog("getdescription", e9.StackTrace, gcErrormessage, gcFirmnumber, "");
+                WriteToErrorLog("getdescription", ex.StackTrace, gcErrormessage, gcFirmnumber, "");
 
                 // Returning null, rather than "", lets callers tell a failure, including a null
                 // tcScripcode that throws on Trim, apart from an empty description.

@@ -18,7 +18,6 @@ namespace Ivrresponder
             try
             {
                 NewValue = 0;
-                NewValue = 0;
                 switch (broker_flag)
                 {
                     case "cntp_classification": switch (asset_type)

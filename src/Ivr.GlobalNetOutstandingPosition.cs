@@ -930,7 +930,7 @@ namespace Ivrresponder
                 gcErrormessage = "RECORD COUNT=" + loOsposition.Rows.Count;
 
                 loTrace = new StackTrace();
-                if (loTrace.GetFrame(1).GetMethod().Name.ToString().ToUpper().Trim() != "GETPOSITIONREPORT")
+                if (loTrace.GetFrame(1).GetMethod().Name.ToUpper().Trim() != "GETPOSITIONREPORT")
                 {
                     if (gcConn.State == ConnectionState.Open)
                     {

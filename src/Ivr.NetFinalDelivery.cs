@@ -38,14 +38,14 @@ namespace Ivrresponder
             int lnDp_qtyformat;
             int lnTrans_qtyformat;
             double lnBursreceipts;
-            double lnBursdeliveries;
+            double lnNetbalance;
             string lcSharecriteria;
             string lcDematcriteria;
             string lcAccounttype;
             bool llHolderstatus;
             bool llExecute;
             int lnI;
-            int lnIndex;
+            int lnLineno;
             DataRow loDrnodelivery;
             DataRow loDrtrans;
             DataRow loDrtransnew;
@@ -87,8 +87,8 @@ namespace Ivrresponder
             DataRow loDrindex;
             int lnFoundindex;
             int lnRecsindex;
-            DataRow loDrsocms;
-            int lnSocmsindex;
+            DataRow loDrclosing;
+            int lnClosingindex;
 
             try
             {
@@ -114,7 +114,7 @@ namespace Ivrresponder
                 lnDp_qtyformat = 0;
                 lnTrans_qtyformat = 0;
                 lnBursreceipts = 0;
-                lnBursdeliveries = 0;
+                lnNetbalance = 0;
                 lcDematcriteria = null;
                 lcString = null;
                 llHolderstatus = false;
@@ -283,7 +283,6 @@ namespace Ivrresponder
                             }
                             else
                             {
-                                lnTransindex = 0;
                                 lnTransindex = loDaresult.Rows.IndexOf(loDrtrans);
                                 if (System.Convert.ToString(loDatrans.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cSharetype]) == Ivrconstants.ivrlibrary.ivrlibrary.cCut
                                     || System.Convert.ToString(loDatrans.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cSharetype]) == Ivrconstants.ivrlibrary.ivrlibrary.cCuttype2
@@ -418,7 +417,7 @@ namespace Ivrresponder
                 lcSql = lcSql + Ivrconstants.ivrlibrary.ivrlibrary.cPoasql8;
                 lcSql = lcSql + Ivrconstants.ivrlibrary.ivrlibrary.cPoasql9;
                 moDataadapter = new OracleDataAdapter(lcSql, gcConn);
-                int afo = moDataadapter.Fill(loDabenepoa);
+                moDataadapter.Fill(loDabenepoa);
                 for (lnI = 0; lnI <= loDabenepoa.Rows.Count - 1; lnI++)
                 {
                     loDrpoa = loDaresult.Rows.Find(new object[] { loDabenepoa.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cFolio], loDabenepoa.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cIsin] });
@@ -447,7 +446,6 @@ namespace Ivrresponder
                     }
                     else
                     {
-                        lnPoaindex = 0;
                         lnPoaindex = loDaresult.Rows.IndexOf(loDrpoa);
                         loDaresult.Rows[lnPoaindex][Ivrconstants.ivrlibrary.ivrlibrary.cTradingqty] = loDabenepoa.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cPoaqty];
                     }
@@ -458,7 +456,6 @@ namespace Ivrresponder
                     llHolderstatus = false;
                     if (loDrholder != null)
                     {
-                        lnHolderindex = 0;
                         lnHolderindex = loDaholder.Rows.IndexOf(loDrholder);
                         llHolderstatus = System.Convert.ToString(loDaholder.Rows[lnHolderindex][Ivrconstants.ivrlibrary.ivrlibrary.cSubstatus]) == Ivrconstants.ivrlibrary.ivrlibrary.cStatusflag;
                         if (!llHolderstatus)
@@ -489,7 +486,6 @@ namespace Ivrresponder
                             }
                             else
                             {
-                                lnAdjindex = 0;
                                 lnAdjindex = loDaresult.Rows.IndexOf(loDradj);
                                 loDaresult.Rows[lnAdjindex][Ivrconstants.ivrlibrary.ivrlibrary.cHolderqty] = System.Convert.ToDouble(loDaresult.Rows[lnAdjindex][Ivrconstants.ivrlibrary.ivrlibrary.cHolderqty]) + (System.Convert.ToDouble(loDabeneadj.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cBenedebitqty]) != 0 ? System.Convert.ToDouble(loDabeneadj.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cBenedebitqty]) * -1 : System.Convert.ToDouble(loDabeneadj.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cBenecreditqty]));
                             }
@@ -524,7 +520,6 @@ namespace Ivrresponder
                     }
                     else
                     {
-                        lnHoldingindex = 0;
                         lnHoldingindex = loDaresult.Rows.IndexOf(loDrholding);
                         loDaresult.Rows[lnHoldingindex][Ivrconstants.ivrlibrary.ivrlibrary.cMaterialoutqntycr] = System.Convert.ToDouble(loDaresult.Rows[lnHoldingindex][Ivrconstants.ivrlibrary.ivrlibrary.cMaterialoutqntycr]) + System.Convert.ToDouble(loDaholding.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cSharesqty]) * -1;
                     }
@@ -557,7 +552,6 @@ namespace Ivrresponder
                     }
                     else
                     {
-                        lnDematindex = 0;
                         lnDematindex = loDaresult.Rows.IndexOf(loDrdemat);
                         loDaresult.Rows[lnDematindex][Ivrconstants.ivrlibrary.ivrlibrary.cTodaystatusoutqtycr] = System.Convert.ToDouble(loDaresult.Rows[lnDematindex][Ivrconstants.ivrlibrary.ivrlibrary.cTodaystatusoutqtycr]) + System.Convert.ToDouble(loDademat.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cSharesqty]);
                     }
@@ -578,7 +572,6 @@ namespace Ivrresponder
                                     loDrdematissue = loDaresult.Rows.Find(new object[] { loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cFolio], loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cIsin] });
                                     if (loDrdematissue != null)
                                     {
-                                        lnDematissueindex = 0;
                                         lnDematissueindex = loDaresult.Rows.IndexOf(loDrdematissue);
                                         if (System.Convert.ToDouble(loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cBenedebitqty]) > 0)
                                         {
@@ -635,7 +628,6 @@ namespace Ivrresponder
                                         loDrdelivery = loDaresult.Rows.Find(new object[] { loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cFolio], loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cIsin] });
                                         if (loDrdelivery != null)
                                         {
-                                            lnDeliveryindex = 0;
                                             lnDeliveryindex = loDaresult.Rows.IndexOf(loDrdelivery);
                                             loDaresult.Rows[lnDeliveryindex][Ivrconstants.ivrlibrary.ivrlibrary.cTodaystatusoutqtycr] = System.Convert.ToDouble(loDaresult.Rows[lnDeliveryindex][Ivrconstants.ivrlibrary.ivrlibrary.cTodaystatusoutqtycr]) + System.Convert.ToDouble(loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cBenecreditqty]);
                                         }
@@ -671,7 +663,6 @@ namespace Ivrresponder
                                         loDrreceipt = loDaresult.Rows.Find(new object[] { loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cFolio], loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cIsin] });
                                         if (loDrreceipt != null)
                                         {
-                                            lnReceiptindex = 0;
                                             lnReceiptindex = loDaresult.Rows.IndexOf(loDrreceipt);
                                             loDaresult.Rows[lnReceiptindex][Ivrconstants.ivrlibrary.ivrlibrary.cMaterialoutqntycr] = System.Convert.ToDouble(loDaresult.Rows[lnReceiptindex][Ivrconstants.ivrlibrary.ivrlibrary.cMaterialoutqntycr]) + System.Convert.ToDouble(loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cBenedebitqty]) * -1;
                                         }
@@ -707,7 +698,6 @@ namespace Ivrresponder
                                 loDrfreeze = loDaresult.Rows.Find(new object[] { loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cFolio], loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cIsin] });
                                 if (loDrfreeze != null)
                                 {
-                                    lnFreezeindex = 0;
                                     lnFreezeindex = loDaresult.Rows.IndexOf(loDrfreeze);
                                     if (System.Convert.ToDouble(loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cBenedebitqty]) > 0)
                                     {
@@ -765,7 +755,6 @@ namespace Ivrresponder
                                     loDradjust = loDaresult.Rows.Find(new object[] { loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cFolio], loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cIsin] });
                                     if (loDradjust != null)
                                     {
-                                        lnAdjustindex = 0;
                                         lnAdjustindex = loDaresult.Rows.IndexOf(loDradjust);
                                         if (System.Convert.ToDouble(loDadematissue.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cBenedebitqty]) > 0)
                                         {
@@ -833,7 +822,6 @@ namespace Ivrresponder
                     loDrindex = loDaexchange.Rows.Find(new object[1] { loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cIsin] });
                     if (loDrindex != null)
                     {
-                        lnFoundindex = 0;
                         lnFoundindex = loDaexchange.Rows.IndexOf(loDrindex);
                         loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cCmpexchcd] = loDaexchange.Rows[lnFoundindex][Ivrconstants.ivrlibrary.ivrlibrary.cCmpexchcd];
                         loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cBookstatus] = loDaexchange.Rows[lnFoundindex][Ivrconstants.ivrlibrary.ivrlibrary.cBookstatus];
@@ -841,30 +829,28 @@ namespace Ivrresponder
                     loDrindex = loDaisinmaster.Rows.Find(new object[1] { loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cIsin] });
                     if (loDrindex != null)
                     {
-                        lnRecsindex = 0;
                         lnRecsindex = loDaisinmaster.Rows.IndexOf(loDrindex);
                         loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cSecurityname] = loDaisinmaster.Rows[lnRecsindex][Ivrconstants.ivrlibrary.ivrlibrary.cSecurityname];
                     }
-                    lnBursdeliveries = System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cHolderqty]) + (System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cTodaystatusinqtydr]) - System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cTodaystatusoutqtycr])) + (System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cMaterialinqtydr]) - System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cMaterialoutqntycr]));
-                    if (lnBursdeliveries > 0)
+                    lnNetbalance = System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cHolderqty]) + (System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cTodaystatusinqtydr]) - System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cTodaystatusoutqtycr])) + (System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cMaterialinqtydr]) - System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cMaterialoutqntycr]));
+                    if (lnNetbalance > 0)
                     {
-                        loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cBalanceqty] = lnBursdeliveries;
+                        loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cBalanceqty] = lnNetbalance;
                         loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cMarketableqty] = System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cBalanceqty]) + System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cTradingqty]);
                     }
                     else
                     {
-                        loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cNegativebal] = lnBursdeliveries;
+                        loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cNegativebal] = lnNetbalance;
                         loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cMarketableqty] = System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cNegativebal]) + System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cTradingqty]);
                     }
                     if (Math.Abs(tnAngleselection) == 2)
                     {
-                        loDrsocms = loDaclosing.Rows.Find(new object[1] { loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cIsin] });
-                        if (loDrsocms != null)
+                        loDrclosing = loDaclosing.Rows.Find(new object[1] { loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cIsin] });
+                        if (loDrclosing != null)
                         {
-                            lnSocmsindex = 0;
-                            lnSocmsindex = loDaclosing.Rows.IndexOf(loDrsocms);
-                            loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cMarketrate] = loDaclosing.Rows[lnSocmsindex][Ivrconstants.ivrlibrary.ivrlibrary.cMarketrate];
-                            loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cMarketrateinr] = System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cMarketableqty]) * System.Convert.ToDouble(loDaclosing.Rows[lnSocmsindex][Ivrconstants.ivrlibrary.ivrlibrary.cMarketrate]);
+                            lnClosingindex = loDaclosing.Rows.IndexOf(loDrclosing);
+                            loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cMarketrate] = loDaclosing.Rows[lnClosingindex][Ivrconstants.ivrlibrary.ivrlibrary.cMarketrate];
+                            loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cMarketrateinr] = System.Convert.ToDouble(loDaresult.Rows[lnI][Ivrconstants.ivrlibrary.ivrlibrary.cMarketableqty]) * System.Convert.ToDouble(loDaclosing.Rows[lnClosingindex][Ivrconstants.ivrlibrary.ivrlibrary.cMarketrate]);
                         }
                     }
                 }
@@ -881,7 +867,7 @@ namespace Ivrresponder
                 loDaresult.DefaultView.Sort = Ivrconstants.ivrlibrary.ivrlibrary.cFoliocontinousasccending;
                 gcErrormessage = Ivrconstants.ivrlibrary.ivrlibrary.cRecordcount + loDaresult.DefaultView.Count.ToString();
                 StackTrace t = new StackTrace();
-                if (t.GetFrame(1).GetMethod().Name.ToString().ToUpper().Trim() != Ivrconstants.ivrlibrary.ivrlibrary.cWork)
+                if (t.GetFrame(1).GetMethod().Name.ToUpper().Trim() != Ivrconstants.ivrlibrary.ivrlibrary.cWork)
                 {
                     if (gcConn.State == ConnectionState.Open)
                     {
@@ -892,15 +878,15 @@ namespace Ivrresponder
             }
             catch (Exception ex)
             {
-                lnIndex = 0;
+                lnLineno = 0;
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, Ivrconstants.ivrlibrary.ivrlibrary.cTicks))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, Ivrconstants.ivrlibrary.ivrlibrary.cTicks).Index > 0)
                     {
-                        lnIndex = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, Ivrconstants.ivrlibrary.ivrlibrary.cTicks).Groups[1].Value);
+                        lnLineno = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, Ivrconstants.ivrlibrary.ivrlibrary.cTicks).Groups[1].Value);
                     }
                 }
-                gcErrormessage = Ivrconstants.ivrlibrary.ivrlibrary.tcAbort + ex.Message + System.Environment.NewLine + Ivrconstants.ivrlibrary.ivrlibrary.cErrormethod + System.Reflection.MethodBase.GetCurrentMethod().Name + Ivrconstants.ivrlibrary.ivrlibrary.cAtline + lnIndex;
+                gcErrormessage = Ivrconstants.ivrlibrary.ivrlibrary.tcAbort + ex.Message + System.Environment.NewLine + Ivrconstants.ivrlibrary.ivrlibrary.cErrormethod + System.Reflection.MethodBase.GetCurrentMethod().Name + Ivrconstants.ivrlibrary.ivrlibrary.cAtline + lnLineno;
                 if (gcConn.State == ConnectionState.Open)
                 {
                     gcConn.Close();

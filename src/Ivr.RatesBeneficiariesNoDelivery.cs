@@ -15,7 +15,7 @@ namespace Ivrresponder
         {
             string lcSql;
             DataTable mDataTable;
-            Int32 lnStarthere;
+            Int32 lnLineno;
             try
             {
 
@@ -137,13 +137,13 @@ namespace Ivrresponder
                     // builds the SQL. A null firm number is sent as DBNull.
                     moDataadapter.SelectCommand.Parameters.Add("firmnumber", (object)gcFirmnumber ?? DBNull.Value);
                 }
-                Int32 lnDataTableFillResult = moDataadapter.Fill(mDataTable);
+                moDataadapter.Fill(mDataTable);
                 gcErrormessage = "OK Closing Market Rate ,Total Records :" + mDataTable.Rows.Count.ToString();
                 return mDataTable;
             }
             catch (Exception err)
             {
-                lnStarthere = 0;
+                lnLineno = 0;
                 // This pulls a line number out of the stack trace text for the log message. The
                 // number stays 0 when the trace has no "line N", which is the case when no debug
                 // symbols are present.
@@ -153,10 +153,10 @@ namespace Ivrresponder
                     {
                         // The number is the digits after the first "line ", so the frames after it
                         // are left out.
-                        lnStarthere = Convert.ToInt32(Regex.Match(err.StackTrace, @"line (\d+)").Groups[1].Value);
+                        lnLineno = Convert.ToInt32(Regex.Match(err.StackTrace, @"line (\d+)").Groups[1].Value);
                     }
                 }
-                gcErrormessage = "Error Number :" + err.Message + Environment.NewLine + "Method name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Line :" + lnStarthere;
+                gcErrormessage = "Error Number :" + err.Message + Environment.NewLine + "Method name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Line :" + lnLineno;
                 WriteToErrorLog("DAL", err.StackTrace, gcErrormessage, gcFirmnumber, "");
                 // The shared connection is closed after a failure, so every later call on this
                 // object returns null until the caller reopens it.
@@ -176,7 +176,7 @@ namespace Ivrresponder
         {
             string lcSql = null;
             DataTable mDataTable = new DataTable();
-            Int32 lnStarthere;
+            Int32 lnLineno;
             try
             {
                 if (gcConn.State != ConnectionState.Open)
@@ -208,7 +208,7 @@ namespace Ivrresponder
             {
                 moDataadapter.SelectCommand.Parameters.Add("firmnumber", (object)gcFirmnumber ?? DBNull.Value);
             }
-            Int32 lnDataTableFillResult = moDataadapter.Fill(mDataTable);
+            moDataadapter.Fill(mDataTable);
             // DPID and DPClientId become the primary key so callers can look up rows with
             // Rows.Find. If the query returns duplicate pairs, or a column with a different name,
             // this line throws and the method returns null.
@@ -219,15 +219,15 @@ namespace Ivrresponder
     
             catch (Exception err)
         {
-        lnStarthere = 0;
+        lnLineno = 0;
         if (Regex.IsMatch(err.StackTrace, @"line (\d+)"))
         {
             if (Regex.Match(err.StackTrace, @"line (\d+)").Index > 0)
             {
-                lnStarthere = Convert.ToInt32(Regex.Match(err.StackTrace, @"line (\d+)").Groups[1].Value);
+                lnLineno = Convert.ToInt32(Regex.Match(err.StackTrace, @"line (\d+)").Groups[1].Value);
             }
         }
-        gcErrormessage = "Error Number :" + err.Message + Environment.NewLine + "Method name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Line :" + lnStarthere;
+        gcErrormessage = "Error Number :" + err.Message + Environment.NewLine + "Method name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Line :" + lnLineno;
         if (gcConn.State == ConnectionState.Open)
         {
             gcConn.Close();
@@ -245,8 +245,8 @@ namespace Ivrresponder
         {
             DataTable mDataTable;
             string lcSql;
-            string Dbfalias;
-            int lnStarthere;
+            string lcTablealias;
+            int lnLineno;
             try
             {
                 if (gcConn.State != ConnectionState.Open)
@@ -258,10 +258,10 @@ namespace Ivrresponder
                 mDataTable.TableName = "nodeliveryinformation";
                 lcSql = "";
                 // " la" is the table's alias, added after the table name in each query.
-                Dbfalias = " la";
+                lcTablealias = " la";
                 if (string.IsNullOrEmpty(tcExchangecode) && string.IsNullOrEmpty(tcBooktypecode))
                 {
-                    lcSql = "select * from mark.nodeliveryinformation" + Dbfalias + " where firmnumber=:firmnumber ";
+                    lcSql = "select * from mark.nodeliveryinformation" + lcTablealias + " where firmnumber=:firmnumber ";
                     lcSql = lcSql + ' ' + " and updatedby not in ('dematupload')" + ' ';
                     // The dates are compared as yyyymmdd text, which sorts the same as the dates.
                     lcSql = lcSql + "and to_char(upddate,'yyyymmdd')>=to_char(sysdate-180,'yyyymmdd') ";
@@ -269,7 +269,7 @@ namespace Ivrresponder
                }
                else
                {
-                    lcSql = "select * from mark.nodeliveryinformation" + Dbfalias + " where firmnumber=:firmnumber ";
+                    lcSql = "select * from mark.nodeliveryinformation" + lcTablealias + " where firmnumber=:firmnumber ";
                     lcSql = lcSql + "and exchangecode=:exchangecode ";
                     lcSql = lcSql + "and booktypecode=:booktypecode ";
                     // tnVallan is an int placed into the SQL as a quoted string, for example 5
@@ -288,22 +288,22 @@ namespace Ivrresponder
                     moDataadapter.SelectCommand.Parameters.Add("exchangecode", (object)tcExchangecode ?? DBNull.Value);
                     moDataadapter.SelectCommand.Parameters.Add("booktypecode", (object)tcBooktypecode ?? DBNull.Value);
                 }
-                Int32 lnDataTableFillResult = moDataadapter.Fill(mDataTable);
+                moDataadapter.Fill(mDataTable);
                 gcErrormessage = "OK getNoDeliveryInformation , Total Records :" + mDataTable.Rows.Count.ToString();
                 return mDataTable;
 
             }
             catch (Exception err)
             {
-                lnStarthere = 0;
+                lnLineno = 0;
                 if (Regex.IsMatch(err.StackTrace, @"line (\d+)"))
                 {
                     if (Regex.Match(err.StackTrace, @"line (\d+)").Index > 0)
                     {
-                        lnStarthere = Convert.ToInt32(Regex.Match(err.StackTrace, @"line (\d+)").Groups[1].Value);
+                        lnLineno = Convert.ToInt32(Regex.Match(err.StackTrace, @"line (\d+)").Groups[1].Value);
                     }
                 }
-                gcErrormessage = "Error Number :" + err.Message + Environment.NewLine + "Method name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Line :" + lnStarthere;
+                gcErrormessage = "Error Number :" + err.Message + Environment.NewLine + "Method name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Line :" + lnLineno;
                 if (gcConn.State == ConnectionState.Open)
                 {
                     gcConn.Close();

@@ -20,11 +20,9 @@ namespace Ivrresponder
             string lcConnection, lcSelect;
             try
             {
-                lcConnection = null;
                 lcConnection = "Data Source=" + tcSqlsource + ";User ID=" + tcSqluser + ";Password=" + tcSQlpassword + ";";
                 gcConn = new OracleConnection(lcConnection);
                 gcConn.Open();
-                lcSelect = "";
                 var ldtData = new DataTable();
                 lcSelect = "select 1 as A   from Dual";
                 moDataadapter = new OracleDataAdapter(lcSelect, gcConn);
@@ -58,15 +56,14 @@ namespace Ivrresponder
                     gcConn.Close();
                     return "Network error";
                 }
-                int tnSessionID = tndatasessionid;
                 DataTable ldtSession = new DataTable();
                 DataTable ldtSubbroker = new DataTable();
                 lcSelect = "";
                 lcSelect += " Select ipaddress ";
                 lcSelect += " from   Session_ref Where ";
-                lcSelect += " Sessionid=" + tnSessionID;
+                lcSelect += " Sessionid=" + tndatasessionid;
                 moDataadapter = new OracleDataAdapter(lcSelect, gcConn);
-                int n = moDataadapter.Fill(ldtSession);
+                moDataadapter.Fill(ldtSession);
                 if (ldtSession.Rows.Count > 0)
                 {
                     gcLoginipaddress = ldtSession.Rows[0]["ipaddress"].ToString();
@@ -83,7 +80,7 @@ namespace Ivrresponder
                 lcSelect += " Select (case branchCode||cltcode when '*' then 'Y' else 'N' END) as GlobalClient";
                 lcSelect += " from   Session_ref Where Sessionid=:sessionid";
                 moDataadapter = new OracleDataAdapter(lcSelect, gcConn);
-                moDataadapter.SelectCommand.Parameters.Add("sessionid", tnSessionID);
+                moDataadapter.SelectCommand.Parameters.Add("sessionid", tndatasessionid);
                 moDataadapter.Fill(ldtSubbroker);
                 #endregion
                 gcErrormessage = "";
@@ -149,9 +146,9 @@ namespace Ivrresponder
             }
             catch (Exception ex)
             {
-                int tnLineNo = 0;
-                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { tnLineNo = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value); } }
-                gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error occurred in: " + MethodInfo.GetCurrentMethod().Name + " on line no " + tnLineNo;
+                int lnLineno = 0;
+                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { lnLineno = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value); } }
+                gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error occurred in: " + MethodInfo.GetCurrentMethod().Name + " on line no " + lnLineno;
                 if (gcConn.State == ConnectionState.Open) { gcConn.Close(); }
                 WriteToErrorLog("Initconnection", ex.StackTrace, gcErrormessage, tcFirmnumber, "");
                 return null;
@@ -165,7 +162,7 @@ namespace Ivrresponder
             System.IO.StreamWriter lowriter = null;
             try
             {
-                string folder = System.AppDomain.CurrentDomain.BaseDirectory.ToString();
+                string folder = System.AppDomain.CurrentDomain.BaseDirectory;
                 if (!(System.IO.Directory.Exists(folder + "ErrorLogs")))
                 {
                     System.IO.Directory.CreateDirectory(folder + "ErrorLogs");
@@ -204,9 +201,9 @@ namespace Ivrresponder
             }
             catch (Exception ex)
             {
-                int tnLineNo = 0;
-                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { tnLineNo = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value); } }
-                gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error occurred in: " + MethodInfo.GetCurrentMethod().Name + " on line no " + tnLineNo;
+                int lnLineno = 0;
+                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { lnLineno = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value); } }
+                gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error occurred in: " + MethodInfo.GetCurrentMethod().Name + " on line no " + lnLineno;
                 if (gcConn.State == ConnectionState.Open)
                 {
                     gcConn.Close();
@@ -233,7 +230,6 @@ namespace Ivrresponder
                     gcErrormessage = "Not connected to server.";
                     return null;
                 }
-                lcSelect = "";
                 var ldtisinmaster = new DataTable();
                 lcSelect = "";
                 lcSelect += " select TO_CHAR(SEGMENT)||TO_CHAR(EXCHCODE)||TO_CHAR(EXCHINST)||TO_CHAR(SERIES)||TO_CHAR(COMPANYNAME)||TO_CHAR(SCRIPCODE)||TO_CHAR(SCRIPNAME)";
@@ -248,15 +244,15 @@ namespace Ivrresponder
                 loCommand.BindByName = true;
                 loCommand.Parameters.Add("firmnumber", (object)gcFirmnumber ?? DBNull.Value);
                 moDataadapter = new OracleDataAdapter(loCommand);
-                int n = moDataadapter.Fill(ldtisinmaster);
+                moDataadapter.Fill(ldtisinmaster);
                 gcErrormessage = "OK Total rows fetched from Database server: " + ldtisinmaster.Rows.Count.ToString();
                 return ldtisinmaster.DefaultView.ToTable();
             }
             catch (Exception ex)
             {
-                int tnLineNo = 0;
-                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { tnLineNo = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value); } }
-                gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error occurred in: " + MethodInfo.GetCurrentMethod().Name + " on line no " + tnLineNo;
+                int lnLineno = 0;
+                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { lnLineno = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value); } }
+                gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error occurred in: " + MethodInfo.GetCurrentMethod().Name + " on line no " + lnLineno;
                 if (gcConn.State == ConnectionState.Open)
                 {
                     gcConn.Close();
@@ -281,15 +277,12 @@ namespace Ivrresponder
                     gcErrormessage = "Not connected to server.";
                     return null;
                 }
-                ldtCompany = new DataTable();
                 lcSelect = "";
                 lcSelsubsql = "";
                 lcLazysel = "";
                 List<OracleParameter> loParameters = new List<OracleParameter>();
                 loParameters.Add(new OracleParameter("firmnumber", (object)gcFirmnumber ?? DBNull.Value));
-                int ltnAngleconfig;
-                ltnAngleconfig = Math.Abs(tnAngleselection);
-                switch (ltnAngleconfig)
+                switch (Math.Abs(tnAngleselection))
                 {
                     case 1:
                         if (tnFullstkcode == 1)
@@ -387,9 +380,9 @@ namespace Ivrresponder
             }
             catch (Exception ex)
             {
-                int tnLineNo = 0;
-                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { tnLineNo = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value); } }
-                gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error occurred in: " + MethodInfo.GetCurrentMethod().Name + " on line no " + tnLineNo;
+                int lnLineno = 0;
+                if (Regex.IsMatch(ex.StackTrace, @":line (\d+)$")) { if (Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0) { lnLineno = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value); } }
+                gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error occurred in: " + MethodInfo.GetCurrentMethod().Name + " on line no " + lnLineno;
                 if (gcConn.State == ConnectionState.Open)
                 {
                     gcConn.Close();
