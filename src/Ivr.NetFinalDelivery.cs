@@ -94,7 +94,7 @@ namespace Ivrresponder
             {
                 if (gcConn.State != ConnectionState.Open)
                 {
-                    gcErrormessage = Ivrconstants.ivrlibrary.ivrlibrary.cOpennotm;
+                    gcErrormessage = Ivrconstants.ivrlibrary.ivrlibrary.cNotconnected;
                     return null;
                 }
                 tcClientcode = (tcClientcode ?? "").Replace("'", "''");
@@ -165,9 +165,9 @@ namespace Ivrresponder
                 loDaarea.PrimaryKey = new DataColumn[6] { loDaarea.Columns[Ivrconstants.ivrlibrary.ivrlibrary.cEntity_type], loDaarea.Columns[Ivrconstants.ivrlibrary.ivrlibrary.cSharetype], loDaarea.Columns[Ivrconstants.ivrlibrary.ivrlibrary.cBalancetype], loDaarea.Columns[Ivrconstants.ivrlibrary.ivrlibrary.cFolio], loDaarea.Columns[Ivrconstants.ivrlibrary.ivrlibrary.cAccount_type], loDaarea.Columns[Ivrconstants.ivrlibrary.ivrlibrary.cSequence_no] };
                 lcExchangecriteria = "";
                 lcBranchcriteria = "";
-                if (gcBranchid.Substring(0, 1) == Ivrconstants.ivrlibrary.ivrlibrary.cOne)
+                if (gcBranchid.Substring(0, 1) == Ivrconstants.ivrlibrary.ivrlibrary.cBranchprefix)
                 {
-                    if (gcBranchid != Ivrconstants.ivrlibrary.ivrlibrary.cZero)
+                    if (gcBranchid != Ivrconstants.ivrlibrary.ivrlibrary.cAllbranches)
                     {
                         lcBranchcriteria = Ivrconstants.ivrlibrary.ivrlibrary.cAndbranchid + gcBranchcode + Ivrconstants.ivrlibrary.ivrlibrary.cFixedquotes;
                     }
@@ -208,12 +208,12 @@ namespace Ivrresponder
                 moDataadapter = new OracleDataAdapter(lcSql, gcConn);
                 moDataadapter.Fill(loDatrans);
                 loDanodelivery = GetNoDeliveryInformation("", "", 0, Ivrconstants.ivrlibrary.ivrlibrary.cNodeliverytype, tnDatasessionid);
-                if (gcErrormessage.Substring(0, 2) != Ivrconstants.ivrlibrary.ivrlibrary.tcOK)
+                if (gcErrormessage.Substring(0, 2) != Ivrconstants.ivrlibrary.ivrlibrary.cOK)
                 {
                     return null;
                 }
                 loDanodelivery.PrimaryKey = new DataColumn[4] { loDanodelivery.Columns[Ivrconstants.ivrlibrary.ivrlibrary.cIsin], loDanodelivery.Columns[Ivrconstants.ivrlibrary.ivrlibrary.cEntity_type], loDanodelivery.Columns[Ivrconstants.ivrlibrary.ivrlibrary.cSharetype], loDanodelivery.Columns[Ivrconstants.ivrlibrary.ivrlibrary.cBalancetype] };
-                if (gcErrormessage.Substring(0, 2) != Ivrconstants.ivrlibrary.ivrlibrary.tcOK)
+                if (gcErrormessage.Substring(0, 2) != Ivrconstants.ivrlibrary.ivrlibrary.cOK)
                 {
                     return null;
                 }
@@ -396,7 +396,7 @@ namespace Ivrresponder
                 moDataadapter = new OracleDataAdapter(lcSql, gcConn);
                 moDataadapter.Fill(loDabeneadj);
                 loDaholder = getBeneficiarymaster(1, Ivrconstants.ivrlibrary.ivrlibrary.cBeneficiarytype, 1);
-                if (gcErrormessage.Substring(0, 2) != Ivrconstants.ivrlibrary.ivrlibrary.tcOK)
+                if (gcErrormessage.Substring(0, 2) != Ivrconstants.ivrlibrary.ivrlibrary.cOK)
                 {
                     return null;
                 }
@@ -796,14 +796,14 @@ namespace Ivrresponder
                 loDadematissue.Clear();
                 loDabeneadj.Clear();
                 loDatrans.Clear();
-                loDaexchange = CompanyforExchange_Booktype("", "", 0, Ivrconstants.ivrlibrary.ivrlibrary.cCat, 3, tnDatasessionid, "", 2);
-                if (gcErrormessage.Substring(0, 2) != Ivrconstants.ivrlibrary.ivrlibrary.tcOK)
+                loDaexchange = CompanyforExchange_Booktype("", "", 0, Ivrconstants.ivrlibrary.ivrlibrary.cCompanyalias, 3, tnDatasessionid, "", 2);
+                if (gcErrormessage.Substring(0, 2) != Ivrconstants.ivrlibrary.ivrlibrary.cOK)
                 {
                     return null;
                 }
                 loDaexchange.PrimaryKey = new DataColumn[1] { loDaexchange.Columns[Ivrconstants.ivrlibrary.ivrlibrary.cIsin] };
-                loDaisinmaster = getIsinmaster(1, 1, Ivrconstants.ivrlibrary.ivrlibrary.cXz, "", "", tcBackend, 1);
-                if (gcErrormessage.Substring(0, 2) != Ivrconstants.ivrlibrary.ivrlibrary.tcOK)
+                loDaisinmaster = getIsinmaster(1, 1, Ivrconstants.ivrlibrary.ivrlibrary.cIsinmasteralias, "", "", tcBackend, 1);
+                if (gcErrormessage.Substring(0, 2) != Ivrconstants.ivrlibrary.ivrlibrary.cOK)
                 {
                     return null;
                 }
@@ -811,7 +811,7 @@ namespace Ivrresponder
                 if (Math.Abs(tnAngleselection) == 2)
                 {
                     loDaclosing = Closingmarketrate(tnDatasessionid, false, 2);
-                    if (gcErrormessage.Substring(0, 2) != Ivrconstants.ivrlibrary.ivrlibrary.tcOK)
+                    if (gcErrormessage.Substring(0, 2) != Ivrconstants.ivrlibrary.ivrlibrary.cOK)
                     {
                         return null;
                     }
@@ -867,7 +867,7 @@ namespace Ivrresponder
                 loDaresult.DefaultView.Sort = Ivrconstants.ivrlibrary.ivrlibrary.cFoliocontinousasccending;
                 gcErrormessage = Ivrconstants.ivrlibrary.ivrlibrary.cRecordcount + loDaresult.DefaultView.Count.ToString();
                 StackTrace t = new StackTrace();
-                if (t.GetFrame(1).GetMethod().Name.ToUpper().Trim() != Ivrconstants.ivrlibrary.ivrlibrary.cWork)
+                if (t.GetFrame(1).GetMethod().Name.ToUpper().Trim() != Ivrconstants.ivrlibrary.ivrlibrary.cPositionreportcaller)
                 {
                     if (gcConn.State == ConnectionState.Open)
                     {
@@ -879,19 +879,19 @@ namespace Ivrresponder
             catch (Exception ex)
             {
                 lnLineno = 0;
-                if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, Ivrconstants.ivrlibrary.ivrlibrary.cTicks))
+                if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, Ivrconstants.ivrlibrary.ivrlibrary.cLinepattern))
                 {
-                    if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, Ivrconstants.ivrlibrary.ivrlibrary.cTicks).Index > 0)
+                    if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, Ivrconstants.ivrlibrary.ivrlibrary.cLinepattern).Index > 0)
                     {
-                        lnLineno = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, Ivrconstants.ivrlibrary.ivrlibrary.cTicks).Groups[1].Value);
+                        lnLineno = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, Ivrconstants.ivrlibrary.ivrlibrary.cLinepattern).Groups[1].Value);
                     }
                 }
-                gcErrormessage = Ivrconstants.ivrlibrary.ivrlibrary.tcAbort + ex.Message + System.Environment.NewLine + Ivrconstants.ivrlibrary.ivrlibrary.cErrormethod + System.Reflection.MethodBase.GetCurrentMethod().Name + Ivrconstants.ivrlibrary.ivrlibrary.cAtline + lnLineno;
+                gcErrormessage = Ivrconstants.ivrlibrary.ivrlibrary.cErrorprefix + ex.Message + System.Environment.NewLine + Ivrconstants.ivrlibrary.ivrlibrary.cErrormethod + System.Reflection.MethodBase.GetCurrentMethod().Name + Ivrconstants.ivrlibrary.ivrlibrary.cAtline + lnLineno;
                 if (gcConn.State == ConnectionState.Open)
                 {
                     gcConn.Close();
                 }
-                WriteToErrorLog(Ivrconstants.ivrlibrary.ivrlibrary.cDataerrocase, ex.StackTrace, gcErrormessage, gcFirmnumber, tcClientcode);
+                WriteToErrorLog(Ivrconstants.ivrlibrary.ivrlibrary.cMethodname, ex.StackTrace, gcErrormessage, gcFirmnumber, tcClientcode);
                 return null;
             }
         }

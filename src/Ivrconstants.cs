@@ -8,21 +8,21 @@ namespace Ivrconstants.ivrlibrary
     {
         // Messages and the catch block, as in the other methods.
         public const string cEmpty = "";
-        public const string tcOK = "OK";
-        public const string cOpennotm = "Not connected to server.";
+        public const string cOK = "OK";
+        public const string cNotconnected = "Not connected to server.";
         public const string cRecordcount = "OK Total rows fetched from Database server: ";
-        public const string cTicks = @":line (\d+)$";
-        public const string tcAbort = "Error: ";
+        public const string cLinepattern = @":line (\d+)$";
+        public const string cErrorprefix = "Error: ";
         public const string cErrormethod = "Error occurred in: ";
         public const string cAtline = " on line no ";
-        public const string cDataerrocase = "NetFinalDelivery";
+        public const string cMethodname = "NetFinalDelivery";
         // The caller under which the connection stays open, as in GlobalNetOutstandingPosition.
-        public const string cWork = "GETPOSITIONREPORT";
+        public const string cPositionreportcaller = "GETPOSITIONREPORT";
 
-        // Compared values. Branch ids beginning cOne, other than cZero, see only their branch.
+        // Compared values. Branch ids beginning cBranchprefix, other than cAllbranches, see only their branch.
         public const string cOracle = "Oracle";
-        public const string cOne = "Y";
-        public const string cZero = "YBPM";
+        public const string cBranchprefix = "Y";
+        public const string cAllbranches = "YBPM";
         public const string cStatusflag = "Y";
         public const string cPhysical = "P";
         public const string cCut = "CUT";
@@ -39,8 +39,8 @@ namespace Ivrconstants.ivrlibrary
         // Aliases handed to the helpers, which don't read them.
         public const string cNodeliverytype = "nodeliveryinformation";
         public const string cBeneficiarytype = "beneficiarymaster";
-        public const string cCat = "cat";
-        public const string cXz = "xz";
+        public const string cCompanyalias = "cat";
+        public const string cIsinmasteralias = "xz";
 
         // Column names. cIsin, cMarketrate, cSecurityname, cCmpexchcd and cBookstatus are also those of
         // the helpers' rows; cAccount_type and cSequence_no meet getBeneficiarymaster's key DPID, DPClientId.
